@@ -17,6 +17,7 @@ namespace updater
         [STAThread]
         static void Main(string[] args)
         {
+            Directory.CreateDirectory(checkVersions.Config.HelpdeskBasePath);
             string logFilePath = Path.Combine(checkVersions.Config.HelpdeskBasePath, "helpdesk_updater.log");
 
             if (File.Exists(logFilePath) && new FileInfo(logFilePath).Length > 5 * 1024 * 1024)
@@ -40,7 +41,7 @@ namespace updater
 
             logger.Info("Getsartet mit: " + String.Join(" ", args));
 
-            string sid = WindowsIdentity.GetCurrent().User?.Value;
+            string sid = Environment.UserName;
             string appName = "Local\\HelpdeskUpdater_" + sid;
             using (Mutex mutex = new Mutex(true, appName, out bool createdNew))
             {

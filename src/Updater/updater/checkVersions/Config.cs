@@ -6,7 +6,7 @@ namespace updater.checkVersions
     public class Config
     {
         static string helpdeskFolderName = "Helpdesk";
-        public static string obdalorURL = "https://helpdesk.obdalor.example";
+        public static string obdalorURL = Environment.GetEnvironmentVariable("OBDALOR_URL") ?? "https://helpdesk.obdalor.example";
 
         public static string versionSuffix = "/versions.json";
 
