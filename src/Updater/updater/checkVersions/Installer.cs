@@ -17,12 +17,12 @@ namespace updater.checkVersions
         LoadingIndicatorHelper jreHelper;
         LoadingIndicatorHelper helpdeskHelper;
 
-        public Installer(ProgressBar jrePBar, ProgressBar helpPBar, LoadingIndicatorHelper jreHelpder, LoadingIndicatorHelper helpdeskHelper)
+        public Installer(ProgressBar jrePBar, ProgressBar helpPBar, LoadingIndicatorHelper jreHelper, LoadingIndicatorHelper helpdeskHelper)
         {
             this.helpPBar = helpPBar;
             this.jrePBar = jrePBar;
             this.helpdeskHelper = helpdeskHelper;
-            this.jreHelper = jreHelpder;
+            this.jreHelper = jreHelper;
             this.helpdeskPath = Config.HelpdeskBasePath;
         }
 
@@ -32,11 +32,11 @@ namespace updater.checkVersions
         /// <returns>Rückgabe ob es sich um eine Neuinstallation handelt</returns>
         public static bool isNewInstall()
         {
-            var getUpdater = Path.GetDirectoryName(Application.ExecutablePath);
+            var updaterDirectory = Path.GetDirectoryName(Application.ExecutablePath);
             string helpDeskPath = Path.Combine(Config.HelpdeskBasePath, "app");
-            if (string.IsNullOrEmpty(getUpdater))
+            if (string.IsNullOrEmpty(updaterDirectory))
                 return true;
-            string givenUpdatePath = Path.GetFullPath(getUpdater).TrimEnd(Path.DirectorySeparatorChar);
+            string givenUpdatePath = Path.GetFullPath(updaterDirectory).TrimEnd(Path.DirectorySeparatorChar);
             string registeredHDPath = Path.GetFullPath(helpDeskPath).TrimEnd(Path.DirectorySeparatorChar);
             return !givenUpdatePath.StartsWith(registeredHDPath, StringComparison.OrdinalIgnoreCase);
         }
@@ -157,7 +157,7 @@ namespace updater.checkVersions
                 attempt++;
             }
 
-            logger.Info("Failed to delete folder after 4 attempts.");
+            logger.Info($"Failed to delete folder after {attempts} attempts.");
             return false; // Failure
         }
     }
