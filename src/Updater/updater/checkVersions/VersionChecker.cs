@@ -67,11 +67,11 @@ namespace updater.checkVersions
                     logger.Info("VersionUrl: " + VersionUrl);
                     string response = await client.GetStringAsync(VersionUrl).ConfigureAwait(false);
                     
-                    IDictionary<string, object> responseDat = SimpleJson.SimpleJson.DeserializeObject(response) as IDictionary<string, object>;
+                    IDictionary<string, object> responseData = SimpleJson.SimpleJson.DeserializeObject(response) as IDictionary<string, object>;
 
-                    dynamic jreData = responseDat["jre"];
-                    dynamic helpdeskData = responseDat["helpdesk"];
-                    dynamic updaterData = responseDat["updater"];
+                    dynamic jreData = responseData["jre"];
+                    dynamic helpdeskData = responseData["helpdesk"];
+                    dynamic updaterData = responseData["updater"];
 
                     RemoteJREVersion = jreData?["version"]?.ToString();
                     RemoteHelpdeskVersion = helpdeskData["version"]?.ToString();
