@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Security.Principal;
 using System.Threading;
 using System.Windows.Forms;
 using helpdesk_updater.Helper;
@@ -41,8 +40,7 @@ namespace updater
 
             logger.Info("Getsartet mit: " + String.Join(" ", args));
 
-            string sid = Environment.UserName;
-            string appName = "Local\\HelpdeskUpdater_" + sid;
+            string appName = "Local\\HelpdeskUpdater_" + Environment.UserName;
             using (Mutex mutex = new Mutex(true, appName, out bool createdNew))
             {
                 if (!createdNew)
